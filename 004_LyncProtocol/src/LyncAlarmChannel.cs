@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using Microsoft.Lync.Model;
+using Microsoft.Lync.Model.Conversation;
+using Microsoft.Lync.Model.Extensibility;
+using WatcherCommons.Interfaces;
+
+namespace LyncProtocol
+{
+    /// <summary>
+    /// Sends MessageText as plain text to every address in ConnectionString.
+    /// </summary>
+    public class LyncAlarmChannel : IAlarmChannel
+    {
+        
+        private LyncClient _lyncClient = null;
+        private Automation _lyncAutomation = null;
+
+        public LyncAlarmChannel() {}
+
+        public string ConnectionString
+        { get; set; }
+
+        public string MessageText
+        { get; set; }
+
+        public void Initialice()
+        {
+           
+        }
+
+        public void SendAlarm()
+        {
+            _lyncAutomation = LyncClient.GetAutomation();
+            
+            // Passing false attaches to the client already running on this machine instead of
+            // starting an in-process one.
+            _lyncClient = LyncClient.GetClient(false);
+
+            var manager = _lyncClient.ConversationManager;
+
+            // Removing the handler before adding it keeps repeated alarms from subscribing twice,
+            // which would add every recipient again to each new conversation.
+            manager.ConversationAdded -= 
+                new EventHandler<ConversationManagerEventArgs>(conversationManager_ConversationAdded);
+            manager.ConversationAdded += 
+                new EventHandler<ConversationManagerEventArgs>(conversationManager_ConversationAdded);
+
+            // The chat is filled in by conversationManager_ConversationAdded once the client
+            // raises ConversationAdded; this method returns before any participant is added or any
+            // message is sent.
+            Conversation conversation = manager.AddConversation();
+        }
+
+        public override string ToString()
+        {
+            return Properties.Resources.ID_PROTOCOL;
+        }
+
+        #region CallBack
+
+        private void SendMessageCallback(IAsyncResult ar)
+        {
+            InstantMessageModality imModality = (InstantMessageModality)ar.AsyncState;
+            try
+            {
+                // Any failure to complete the send is swallowed, so a lost alarm leaves no trace
+                // here.
+                imModality.EndSendMessage(ar);
+            }
+            catch
+            {
+            }
+        }
+
+        #endregion
+
+        #region Event Handlers
+
+        void conversationManager_ConversationAdded(object sender, ConversationManagerEventArgs e)
+        {
+            e.Conversation.ParticipantAdded +=
+                    new EventHandler<ParticipantCollectionChangedEventArgs>(
+                        Conversation_ParticipantAdded);
+            
+            // Every semicolon-separated piece is treated as a contact URI, so a trailing semicolon
+            // yields an empty entry that is looked up as well.
+            foreach (String _address in ConnectionString.Split(';'))
+            {
+                e.Conversation.AddParticipant(_lyncClient.ContactManager.GetContactByUri(_address));
+            }
+        }
+
+        private void Conversation_ParticipantAdded(object sender, ParticipantCollectionChangedEventArgs e)
+        {
+            // The local user is also reported as a participant; skipping it limits sending to
+            // remote recipients.
+            if (!e.Participant.IsSelf)
+            {
+                //Subscribe to events in the Instant Message Modality
+                if (((Conversation)sender).Modalities.ContainsKey(ModalityTypes.InstantMessage))
+                {
+                    ((InstantMessageModality)e.Participant.Modalities[ModalityTypes.InstantMessage]).InstantMessageReceived +=
+                        new EventHandler<MessageSentEventArgs>(ConversationTest_InstantMessageReceived);
+
+                    ((InstantMessageModality)e.Participant.Modalities[ModalityTypes.InstantMessage]).IsTypingChanged +=
+                        new EventHandler<IsTypingChangedEventArgs>(ConversationTest_IsTypingChanged);
+                }
+
+                //Send the messge
+                Conversation activeConversation = (Conversation)sender;
+                InstantMessageModality imModality =
+                    (InstantMessageModality)activeConversation.Modalities[ModalityTypes.InstantMessage];
+
+                IDictionary<InstantMessageContentType, String> _ltMessage = new Dictionary<InstantMessageContentType, String>();
+                _ltMessage.Add(InstantMessageContentType.PlainText, MessageText);
+
+                // The text goes out once for each remote participant that joins, so a conversation
+                // with several recipients may send it several times.
+                if (imModality.CanInvoke(ModalityAction.SendInstantMessage))
+                {
+                    IAsyncResult sendMessageAsyncResult = imModality.BeginSendMessage(
+                        _ltMessage,
+                            new AsyncCallback(SendMessageCallback),
+                            imModality);
+                }
+            }
+        }
+
+        void ConversationTest_IsTypingChanged(object sender, IsTypingChangedEventArgs e)
+        {
+        }
+
+        void ConversationTest_InstantMessageReceived(object sender, MessageSentEventArgs e)
+        {
+        }
+
+        #endregion
+    }
+}
