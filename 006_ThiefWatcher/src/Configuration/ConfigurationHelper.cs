@@ -2,6 +2,8 @@ using System.Configuration;
 
 namespace ThiefWatcher.Configuration
 {
+    using Configuration = System.Configuration.Configuration;
+
     /// <summary>
     /// Aqui se incluyen las propiedades necesarias para registrar una cámara de vigilancia
     /// </summary>

@@ -293,7 +293,7 @@ namespace TWClientApp
 
             ControlCommand cc = new ControlCommand();
             cc.ClientID = _clientId;
-            cc.Command = ControlCommands.Connect;
+            cc.Command = ControlCommand.cmdGetCameraList;
             //send
             await _storage.SendCommand(cc);
 
@@ -457,7 +457,7 @@ namespace TWClientApp
 
             ControlCommand cc = new ControlCommand();
             cc.ClientID = _clientId;
-            cc.Command = ControlCommands.EndAlarm;
+            cc.Command = ControlCommand.cmdStopAlarm;
 
             await _storage.SendCommand(cc);
 

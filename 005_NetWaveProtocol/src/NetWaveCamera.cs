@@ -1,0 +1,9 @@
+namespace NetWaveProtocol
+{
+    public class NetWaveCamera
+    {
+        public void SetResolution(int code)
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows.Forms;
+
+namespace ThiefWatcher
+{
+    public class Watcher : Form
+    {
+    }
+}
