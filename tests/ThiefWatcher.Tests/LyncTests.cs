@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using LyncProtocol;
+using Xunit;
+
+namespace ThiefWatcher.Tests
+{
+    public class LyncTests
+    {
+        [Fact]
+        public void TheAlarmReachesEveryAddressThroughTheClient()
+        {
+            TextWriter console = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                var channel = new LyncAlarmChannel { ConnectionString = "sip:ann@home.org;sip:bob@home.org", MessageText = "Intruder" };
+                channel.Initialice();
+                channel.SendAlarm();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.Contains("Lync message to sip:ann@home.org: Intruder", output.ToString());
+            Assert.Contains("Lync message to sip:bob@home.org: Intruder", output.ToString());
+        }
+    }
+}
