@@ -46,6 +46,12 @@ namespace ThiefWatcher.Properties {
             }
         }
         
+        internal static string ID_PROTOCOL {
+            get {
+                return ResourceManager.GetString("ID_PROTOCOL", resourceCulture);
+            }
+        }
+        
         internal static string PARAM_ALARMCON {
             get {
                 return ResourceManager.GetString("PARAM_ALARMCON", resourceCulture);
