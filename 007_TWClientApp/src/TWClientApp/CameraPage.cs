@@ -401,8 +401,10 @@ namespace TWClientApp
 
                 InitializePhotos();
 
-                // Runs a single pass of frame and photo updates, not a repeating timer.
-                await TimerCallback();
+                // Frame and photo passes repeat while a camera is shown; End Alarm clears _frame.
+                Image shown = _frame;
+                while (_frame == shown)
+                    await TimerCallback();
             }
             else
                 InitializePhotos();//another camera
