@@ -27,7 +27,7 @@ namespace ThiefWatcher.Tests
             int port = NetWaveTests.FreePort();
             Camera = new CameraStandIn(port, "admin", "secret");
             CameraUrl = "http://127.0.0.1:" + port + "/";
-            Directory.CreateDirectory(Root);
+            Directory.CreateDirectory(Folder);
         }
 
         static string FindRoot(string folder)
