@@ -78,5 +78,6 @@ class Handler(BaseHTTPRequestHandler):
 
 
 if __name__ == "__main__":
+    server = ThreadingHTTPServer(("127.0.0.1", int(sys.argv[1])), Handler)
     print("Dropbox stand-in on http://127.0.0.1:%s/2 serving %s" % (sys.argv[1], ROOT), flush=True)
-    ThreadingHTTPServer(("127.0.0.1", int(sys.argv[1])), Handler).serve_forever()
+    server.serve_forever()

@@ -117,9 +117,8 @@ namespace ThiefWatcher.Tests
 
         public void Dispose()
         {
-            var last = (Watcher)_forms.Last();
-            foreach (CameraView view in Views(last))
-                last.RemoveCamera(view);
+            foreach (CameraView view in _forms.Count > 0 ? Views((Watcher)_forms.Last()) : new List<CameraView>())
+                ((Watcher)_forms.Last()).RemoveCamera(view);
             foreach (Form form in _forms)
                 form.Close();
             foreach (Process process in _processes)
