@@ -40,7 +40,8 @@ namespace ThiefWatcher.Tests
             try
             {
                 ConfigurationHelper.SaveConnectionString("saved", "url=c", true);
-                Assert.Equal("url=c", ConfigurationManager.ConnectionStrings["saved"].ConnectionString);
+                Assert.Equal("url=c", ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None)
+                    .ConnectionStrings.ConnectionStrings["saved"].ConnectionString);
             }
             finally
             {
