@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
-using System.IO;
 using System.Linq;
-using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using ThiefWatcher.Configuration;
 using ThiefWatcher.Properties;
-using WatcherCommons.Data;
 using WatcherCommons.Interfaces;
 
 namespace ThiefWatcher
