@@ -88,7 +88,7 @@ namespace ThiefWatcher
             ProtocolData saved = Protocols.GetByName(Parameter(parameter) ?? "");
             foreach (ProtocolData data in Protocols.GetProtocols(cls))
             {
-                object protocol = Activator.CreateInstance(Type.GetType(data.ProtocolType, true));
+                object protocol = CreateProtocol(data.Name);
                 box.Items.Add(protocol);
                 if (saved != null && Type.GetType(saved.ProtocolType) == protocol.GetType())
                     box.SelectedItem = protocol;
