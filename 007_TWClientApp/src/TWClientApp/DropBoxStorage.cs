@@ -44,22 +44,25 @@ namespace TWClientApp
         }
 
         /// <summary>
-        /// An API call on one path; a 409 (no such file) gives null.
+        /// An API call on one path; a 409 (no such file) gives null. Each response is disposed so
+        /// its connection goes back to the pool.
         /// </summary>
         async Task<HttpResponseMessage> Api(string function, string name)
         {
             var body = new StringContent(JsonConvert.SerializeObject(new { path = PathOf(name) }), Encoding.UTF8, "application/json");
             HttpResponseMessage response = await Call(ApiUrl + "/files/" + function, null, body);
-            if (response.StatusCode == HttpStatusCode.Conflict)
-                return null;
-            return response.EnsureSuccessStatusCode();
+            if (response.StatusCode != HttpStatusCode.Conflict)
+                return response.EnsureSuccessStatusCode();
+            response.Dispose();
+            return null;
         }
 
         async Task Upload(string name, MemoryStream data)
         {
             var body = new ByteArrayContent(data.ToArray());
             body.Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
-            (await Call(ContentUrl + "/files/upload", new { path = PathOf(name), mode = "overwrite" }, body)).EnsureSuccessStatusCode();
+            using (HttpResponseMessage response = await Call(ContentUrl + "/files/upload", new { path = PathOf(name), mode = "overwrite" }, body))
+                response.EnsureSuccessStatusCode();
         }
 
         public async Task SendCommand(ControlCommand cc)
@@ -88,7 +91,8 @@ namespace TWClientApp
 
         public async Task<bool> ExistsFile(string name)
         {
-            return await Api("get_metadata", name) != null;
+            using (HttpResponseMessage response = await Api("get_metadata", name))
+                return response != null;
         }
 
         public async Task DownloadFile(string name, Stream data)
@@ -98,24 +102,31 @@ namespace TWClientApp
 
         async Task<bool> Download(string name, Stream data)
         {
-            HttpResponseMessage response = await Call(ContentUrl + "/files/download", new { path = PathOf(name) }, null);
-            if (response.StatusCode == HttpStatusCode.Conflict)
-                return false;
-            await response.EnsureSuccessStatusCode().Content.CopyToAsync(data);
-            return true;
+            using (HttpResponseMessage response = await Call(ContentUrl + "/files/download", new { path = PathOf(name) }, null))
+            {
+                if (response.StatusCode == HttpStatusCode.Conflict)
+                    return false;
+                await response.EnsureSuccessStatusCode().Content.CopyToAsync(data);
+                return true;
+            }
         }
 
         public async Task DeleteFile(string name)
         {
-            await Api("delete_v2", name);
+            using (await Api("delete_v2", name))
+            {
+            }
         }
 
         public async Task<List<string>> ListFiles(string prefix)
         {
-            HttpResponseMessage response = await Api("list_folder", null);
-            if (response == null)
-                return new List<string>();
-            JObject list = JObject.Parse(await response.Content.ReadAsStringAsync());
+            JObject list;
+            using (HttpResponseMessage response = await Api("list_folder", null))
+            {
+                if (response == null)
+                    return new List<string>();
+                list = JObject.Parse(await response.Content.ReadAsStringAsync());
+            }
             return list["entries"].Where(e => (string)e[".tag"] == "file")
                 .Select(e => (string)e["name"]).Where(n => n.StartsWith(prefix)).ToList();
         }
