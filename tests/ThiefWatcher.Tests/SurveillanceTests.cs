@@ -98,6 +98,8 @@ namespace ThiefWatcher.Tests
         {
             using (var rig = new Rig())
             {
+                // Mono's SerialPort closes descriptor 0 after failed opens, so the trigger gets a real port.
+                rig.Run("serial/devices.py", Arduino, Modem);
                 Watcher watcher = rig.Watcher();
                 Rig.SetParameters(watcher);
                 Assert.Equal(UIResources.ERR_NOTALLPROTOCOLS, watcher.StartTrigger(CameraMode.Simulacrum));
