@@ -76,11 +76,11 @@ namespace ThiefWatcher
         }
 
         /// <summary>
-        /// Forced, because Mono leaves the file as it was when a change empties a section.
+        /// Every section in full, because Mono writes a section that was read but not changed as an empty one.
         /// </summary>
         void SaveConfiguration()
         {
-            _config.Save(ConfigurationSaveMode.Modified, true);
+            _config.Save(ConfigurationSaveMode.Full, true);
         }
 
         void FillProtocols(ComboBox box, string cls, string parameter)

@@ -16,12 +16,14 @@ namespace ThiefWatcher.Tests
             using (var rig = new Rig())
             {
                 Watcher watcher = rig.Watcher();
+                Assert.Null(Rig.SetParameters(watcher, photos: "4"));
                 Assert.Null(watcher.AddCamera("door", "NetWave", rig.CameraUrl, "admin", "secret"));
                 Assert.Equal(UIResources.ERR_DUPLICATEPID, watcher.AddCamera("door", "NetWave", rig.CameraUrl, "admin", "secret"));
                 Assert.Equal(UIResources.ERR_NOID, watcher.AddCamera("", "NetWave", rig.CameraUrl, "admin", "secret"));
                 watcher.Close();
 
                 watcher = rig.Watcher();
+                Assert.Equal("4", Rig.Find<TextBox>(watcher, "tbPhotos").Text);
                 CameraView view = Rig.Views(watcher).Single();
                 Assert.Equal("door", view.ID);
                 Assert.IsType<NetWaveCamera>(view.Camera);
@@ -48,11 +50,15 @@ namespace ThiefWatcher.Tests
         }
 
         [Fact]
-        public void ParametersComeBackAfterARestartAndABadNumberSavesNothing()
+        public void ParametersComeBackAfterARestartWithTheCamerasAndABadNumberSavesNothing()
         {
             using (var rig = new Rig())
             {
                 Watcher watcher = rig.Watcher();
+                Assert.Null(watcher.AddCamera("door", "NetWave", rig.CameraUrl, "admin", "secret"));
+                watcher.Close();
+
+                watcher = rig.Watcher();
                 DateTime start = new DateTime(2026, 1, 2, 3, 4, 0);
                 Assert.Null(Rig.SetParameters(watcher, "Arduino simple trigger", "port=/dev/ttyS0", "Lync", "sip:ann@home.org",
                     "Folder storage", rig.Root, "3", "5", start));
@@ -64,6 +70,7 @@ namespace ThiefWatcher.Tests
                 Assert.Equal("3", Rig.Find<TextBox>(watcher, "tbPhotos").Text);
                 Assert.Equal(start, Rig.Find<DateTimePicker>(watcher, "dtStart").Value);
                 Assert.False(Rig.Find<DateTimePicker>(watcher, "dtEnd").Checked);
+                Assert.Equal("door", Rig.Views(watcher).Single().ID);
 
                 Assert.Equal(UIResources.ERR_BADNUMBER, Rig.SetParameters(watcher, photos: "many"));
                 Assert.Equal(UIResources.ERR_BADNUMBER, Rig.SetParameters(watcher, seconds: ""));
