@@ -8,6 +8,7 @@ namespace ThiefWatcher
         private System.Windows.Forms.MenuStrip menu;
         private System.Windows.Forms.ToolStripMenuItem mnuFile;
         private System.Windows.Forms.ToolStripMenuItem optNew;
+        private System.Windows.Forms.ToolStripMenuItem optProtocols;
         private System.Windows.Forms.ToolStripMenuItem optExit;
         private System.Windows.Forms.FlowLayoutPanel flpCameras;
         private System.Windows.Forms.Timer tmClients;
@@ -66,6 +67,7 @@ namespace ThiefWatcher
             this.menu = new System.Windows.Forms.MenuStrip();
             this.mnuFile = new System.Windows.Forms.ToolStripMenuItem();
             this.optNew = new System.Windows.Forms.ToolStripMenuItem();
+            this.optProtocols = new System.Windows.Forms.ToolStripMenuItem();
             this.optExit = new System.Windows.Forms.ToolStripMenuItem();
             this.flpCameras = new System.Windows.Forms.FlowLayoutPanel();
             this.tmClients = new System.Windows.Forms.Timer(this.components);
@@ -112,10 +114,12 @@ namespace ThiefWatcher
             // menu
             // 
             this.menu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] { this.mnuFile });
-            this.mnuFile.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] { this.optNew, this.optExit });
+            this.mnuFile.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] { this.optNew, this.optProtocols, this.optExit });
             this.mnuFile.Text = UIResources.MNU_FILE;
             this.optNew.Text = UIResources.OPT_NEW;
             this.optNew.Click += new System.EventHandler(this.optNew_Click);
+            this.optProtocols.Text = UIResources.OPT_PROTOCOLS;
+            this.optProtocols.Click += new System.EventHandler(this.optProtocols_Click);
             this.optExit.Text = UIResources.OPT_EXIT;
             this.optExit.Click += new System.EventHandler(this.optExit_Click);
             // 

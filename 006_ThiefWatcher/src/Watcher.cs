@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using ThiefWatcher.Configuration;
 using ThiefWatcher.Properties;
@@ -158,6 +160,52 @@ namespace ThiefWatcher
 
         #endregion
 
+        #region Protocols
+
+        /// <summary>
+        /// Registers each protocol of the assembly that has no entry yet; an assembly from elsewhere is copied
+        /// into the program's folder first, so that its types resolve on every start.
+        /// </summary>
+        internal void AddProtocols(string file)
+        {
+            string local = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Path.GetFileName(file));
+            if (!File.Exists(local))
+                File.Copy(file, local);
+            var classes = new[]
+            {
+                Tuple.Create(typeof(ITrigger), Resources.STR_TRIGGERCLASS, cbTrigger),
+                Tuple.Create(typeof(IAlarmChannel), Resources.STR_ALARMCLASS, cbAlarm),
+                Tuple.Create(typeof(ICamera), Resources.STR_CAMERACLASS, (ComboBox)null),
+                Tuple.Create(typeof(IStorage), Resources.STR_STORAGECLASS, cbStorage)
+            };
+            ProtocolCollection saved = ((ProtocolsSection)_config.GetSection(Resources.STR_PROTOCOLSECTION)).Protocols;
+            int count = saved.Count;
+            foreach (Type type in Assembly.Load(AssemblyName.GetAssemblyName(local)).GetExportedTypes())
+            {
+                foreach (var cls in classes.Where(c => c.Item1.IsAssignableFrom(type) && !type.IsAbstract))
+                {
+                    object protocol = Activator.CreateInstance(type);
+                    if (Protocols.GetByName(protocol.ToString()) != null)
+                        continue;
+                    // Into the running program's list as well as into the file.
+                    foreach (ProtocolCollection protocols in new[] { Protocols, saved })
+                    {
+                        protocols.Add(new ProtocolData
+                        {
+                            Name = protocol.ToString(),
+                            Class = cls.Item2,
+                            ProtocolType = type.FullName + ", " + type.Assembly.GetName().Name
+                        });
+                    }
+                    cls.Item3?.Items.Add(protocol);
+                }
+            }
+            if (saved.Count > count)
+                SaveConfiguration();
+        }
+
+        #endregion
+
         #region Control panel
 
         /// <summary>
@@ -220,6 +268,15 @@ namespace ThiefWatcher
         {
             using (var dialog = new NewCamera(this, Protocols.GetProtocols(Resources.STR_CAMERACLASS)))
                 dialog.ShowDialog(this);
+        }
+
+        private void optProtocols_Click(object sender, EventArgs e)
+        {
+            using (var dialog = new OpenFileDialog { Filter = UIResources.FIL_PROTOCOLS })
+            {
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                    AddProtocols(dialog.FileName);
+            }
         }
 
         private void optExit_Click(object sender, EventArgs e)

@@ -1,8 +1,10 @@
 using System;
 using System.Configuration;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NetWaveProtocol;
+using ThiefWatcher.Configuration;
 using ThiefWatcher.Properties;
 using Xunit;
 
@@ -77,6 +79,37 @@ namespace ThiefWatcher.Tests
                 watcher.Close();
                 Assert.Equal("Lync", Rig.Find<ComboBox>(rig.Watcher(), "cbAlarm").SelectedItem.ToString());
             }
+        }
+
+        [Fact]
+        public void AProtocolAssemblyIsRegisteredOnceListedChosenAndSaved()
+        {
+            System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            foreach (ProtocolCollection protocols in new[] { config.GetSection(Resources.STR_PROTOCOLSECTION),
+                ConfigurationManager.GetSection(Resources.STR_PROTOCOLSECTION) }.Select(s => ((ProtocolsSection)s).Protocols))
+                protocols.RemoveAt(Enumerable.Range(0, protocols.Count).Single(i => protocols[i].Name == "Lync"));
+            config.Save(ConfigurationSaveMode.Full);
+            using (var rig = new Rig())
+            {
+                Watcher watcher = rig.Watcher();
+                Assert.DoesNotContain("Lync", Rig.Find<ComboBox>(watcher, "cbAlarm").Items.Cast<object>().Select(p => p.ToString()));
+                foreach (string file in new[] { "LyncProtocol.dll", "LyncProtocol.dll", "WatcherCommons.dll" })
+                    watcher.AddProtocols(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file));
+                Assert.Single(Rig.Find<ComboBox>(watcher, "cbAlarm").Items.Cast<object>(), p => p.ToString() == "Lync");
+                Assert.Null(Rig.SetParameters(watcher, alarm: "Lync"));
+                watcher.Close();
+
+                Assert.Equal("Lync", Rig.Find<ComboBox>(rig.Watcher(), "cbAlarm").SelectedItem.ToString());
+                Assert.Equal(5, Protocols().Count);
+                Assert.Equal("alarm", Protocols().GetByName("Lync").Class);
+                Assert.Equal("LyncProtocol.LyncAlarmChannel, LyncProtocol", Protocols().GetByName("Lync").ProtocolType);
+            }
+        }
+
+        static ProtocolCollection Protocols()
+        {
+            return ((ProtocolsSection)ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None)
+                .GetSection(Resources.STR_PROTOCOLSECTION)).Protocols;
         }
     }
 }
