@@ -28,6 +28,10 @@ def entry(path):
 
 
 class Handler(BaseHTTPRequestHandler):
+    # Keeps connections open as the service does; under HTTP/1.0 the client could reuse a
+    # connection that the stand-in was just closing.
+    protocol_version = "HTTP/1.1"
+
     def answer(self, status, body, kind="application/json", headers=()):
         if not isinstance(body, bytes):
             body = json.dumps(body).encode()
