@@ -127,6 +127,10 @@ namespace ArduinoSimpleTriggerProtocol
             catch(Exception exc)
             {
                 String strError = exc.Message;
+                // A port that cannot be opened fails at once; waiting the read timeout before the
+                // next try keeps the loop from spinning.
+                if (!(exc is TimeoutException))
+                    Thread.Sleep(1000);
             }
           }
           _thTrigger = null;

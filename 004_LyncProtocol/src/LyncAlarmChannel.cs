@@ -80,13 +80,17 @@ namespace LyncProtocol
 
         void conversationManager_ConversationAdded(object sender, ConversationManagerEventArgs e)
         {
+            // Only the conversation this alarm adds is filled; a later one, such as an incoming
+            // chat, is left alone.
+            ((ConversationManager)sender).ConversationAdded -=
+                new EventHandler<ConversationManagerEventArgs>(conversationManager_ConversationAdded);
+
             e.Conversation.ParticipantAdded +=
                     new EventHandler<ParticipantCollectionChangedEventArgs>(
                         Conversation_ParticipantAdded);
             
-            // Every semicolon-separated piece is treated as a contact URI, so a trailing semicolon
-            // yields an empty entry that is looked up as well.
-            foreach (String _address in ConnectionString.Split(';'))
+            // Every non-empty semicolon-separated piece is treated as a contact URI.
+            foreach (String _address in ConnectionString.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 e.Conversation.AddParticipant(_lyncClient.ContactManager.GetContactByUri(_address));
             }
@@ -116,9 +120,11 @@ namespace LyncProtocol
                 IDictionary<InstantMessageContentType, String> _ltMessage = new Dictionary<InstantMessageContentType, String>();
                 _ltMessage.Add(InstantMessageContentType.PlainText, MessageText);
 
-                // The text goes out once for each remote participant that joins, so a conversation
-                // with several recipients may send it several times.
-                if (imModality.CanInvoke(ModalityAction.SendInstantMessage))
+                // The text goes out once, when the last recipient has joined (the local user is a
+                // participant too), so each recipient gets it once.
+                if (activeConversation.Participants.Count ==
+                        ConnectionString.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Length + 1
+                    && imModality.CanInvoke(ModalityAction.SendInstantMessage))
                 {
                     IAsyncResult sendMessageAsyncResult = imModality.BeginSendMessage(
                         _ltMessage,

@@ -109,13 +109,14 @@ namespace NetWaveProtocol
 			request.Timeout = 2000;
 			request.Headers.Add("Authorization", "Basic " + 
 				System.Convert.ToBase64String(encoding.GetBytes(credentials)));
-			WebResponse response = request.GetResponse();
-			Stream stream = response.GetResponseStream();
-			StreamReader reader = new StreamReader(stream, Encoding.UTF8);
-			string result = reader.ReadToEnd();
-			response.Close();
+			using (WebResponse response = request.GetResponse())
+			{
+				Stream stream = response.GetResponseStream();
+				StreamReader reader = new StreamReader(stream, Encoding.UTF8);
+				string result = reader.ReadToEnd();
 
-			return result;
+				return result;
+			}
 		}
 
 		private StringDictionary DecodeResponse(string response)
@@ -148,7 +149,7 @@ namespace NetWaveProtocol
 	    try
 	    {
 	      string url = URL + (URL.EndsWith("/") ? "" : "/") +
-	                   "get_camera_params.cgi?user=" + UserName + "&pwd=" + Password;
+	                   "get_camera_params.cgi?user=" + Uri.EscapeDataString(UserName) + "&pwd=" + Uri.EscapeDataString(Password);
 	      string response = RequestCommand(url);
 	      StringDictionary values = DecodeResponse(response);
 
@@ -392,11 +393,14 @@ namespace NetWaveProtocol
 
 		private void CameraConfiguration_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			// Cancelling every close keeps the instance and its loaded state for reuse. It is
-			// released only through Dispose.
-			e.Cancel = true;
+			// Cancelling the user's close keeps the instance and its loaded state for reuse; an
+			// application exit or a shutdown closes it.
+			if (e.CloseReason == CloseReason.UserClosing)
+			{
+				e.Cancel = true;
 
-			Hide();
+				Hide();
+			}
 		}
 
 		/// <summary>

@@ -77,7 +77,7 @@ namespace NetWaveProtocol
 				client.Headers.Add("Authorization", "Basic " +
 					Convert.ToBase64String(Encoding.UTF8.GetBytes(_user + ":" + _password)));
 				return client.DownloadData(_url + (_url.EndsWith("/") ? "" : "/") +
-					"snapshot.cgi?user=" + _user + "&pwd=" + _password);
+					"snapshot.cgi?user=" + Uri.EscapeDataString(_user) + "&pwd=" + Uri.EscapeDataString(_password));
 			}
 		}
 

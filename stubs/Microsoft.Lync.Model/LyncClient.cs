@@ -123,7 +123,7 @@ namespace Microsoft.Lync.Model.Conversation
 
     public class Conversation
     {
-        internal readonly List<Participant> Participants = new List<Participant>();
+        public IList<Participant> Participants { get; } = new List<Participant>();
 
         internal Conversation()
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using PhoneStandIn;
 using TWClientApp;
 using Xamarin.Forms;
@@ -46,15 +47,18 @@ namespace ThiefWatcher.Tests
         [Fact]
         public void TheClientFollowsAnAlarmFromConnectToEndAlarm()
         {
+            SynchronizationContext xunit = SynchronizationContext.Current;
             using (var rig = new Rig())
             {
                 string dropbox = Dropbox(rig);
                 Watcher watcher = rig.Watcher();
                 watcher.AddCamera("door", "NetWave", rig.CameraUrl, "admin", "secret");
+                watcher.AddCamera("yard", "NetWave", rig.CameraUrl, "admin", "secret");
                 Rig.SetParameters(watcher, "", "", "Lync", "sip:ann@home.org", "Folder storage", rig.Root);
                 watcher.Alarm();
                 File.WriteAllBytes(Path.Combine(rig.Folder, "door_PHOTO_20250102030400.jpg"), rig.Camera.Snapshot());
                 File.WriteAllBytes(Path.Combine(rig.Folder, "door_PHOTO_20240102030400.jpg"), rig.Camera.Snapshot());
+                File.WriteAllBytes(Path.Combine(rig.Folder, "yard_PHOTO_20250102030400.jpg"), rig.Camera.Snapshot());
                 string saved = Path.Combine(rig.Root, "saved");
                 Page page = Phone.Start(dropbox, "TW", saved, "token").MainPage;
 
@@ -73,6 +77,22 @@ namespace ThiefWatcher.Tests
                 Assert.True(File.Exists(Path.Combine(saved, "door_PHOTO_20240102030400.jpg")));
                 Click(page, "Delete", screen => screen.Count(line => line.StartsWith("[Save")) == 2);
                 Assert.False(File.Exists(Path.Combine(rig.Folder, "door_PHOTO_20240102030400.jpg")));
+
+                // A listed photo removed from storage meanwhile is not saved, and the app goes on.
+                // The click runs under xunit's context, which fails the test on an error the
+                // handler raises, as such an error ends the app on a phone.
+                int alerts = Phone.Alerts.Count;
+                File.Delete(Path.Combine(rig.Folder, "door_PHOTO_20250102030400.jpg"));
+                SynchronizationContext forms = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(xunit);
+                Click(page, "Save", screen => true);
+                SynchronizationContext.SetSynchronizationContext(forms);
+                // Another camera shows its own state and photos; the first one keeps its own.
+                Click(page, "yard", screen => screen.Contains("[Start]") && screen.Count(line => line.StartsWith("[Save")) == 1);
+                Assert.Contains("02/01/2025 03:04", Screen(page));
+                Assert.Equal(alerts, Phone.Alerts.Count);
+                Assert.False(File.Exists(Path.Combine(saved, "door_PHOTO_20250102030400.jpg")));
+                Click(page, "door", screen => screen.Contains("[Stop]") && screen.Count(line => line.StartsWith("[Save")) == 1);
 
                 Click(page, "Stop", screen => screen.Contains("[Start]"));
                 Assert.False(Rig.Views(watcher)[0].Live);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using LyncProtocol;
+using Microsoft.Lync.Model;
 using Xunit;
 
 namespace ThiefWatcher.Tests
@@ -18,13 +19,18 @@ namespace ThiefWatcher.Tests
                 var channel = new LyncAlarmChannel { ConnectionString = "sip:ann@home.org;sip:bob@home.org", MessageText = "Intruder" };
                 channel.Initialice();
                 channel.SendAlarm();
+                Assert.Contains("Lync message to sip:ann@home.org: Intruder", output.ToString());
+                Assert.Contains("Lync message to sip:bob@home.org: Intruder", output.ToString());
+
+                // A later conversation, such as a colleague's chat, gets no recipients and no alarm.
+                output.GetStringBuilder().Clear();
+                LyncClient.GetClient(false).ConversationManager.AddConversation();
+                Assert.Equal("", output.ToString());
             }
             finally
             {
                 Console.SetOut(console);
             }
-            Assert.Contains("Lync message to sip:ann@home.org: Intruder", output.ToString());
-            Assert.Contains("Lync message to sip:bob@home.org: Intruder", output.ToString());
         }
     }
 }

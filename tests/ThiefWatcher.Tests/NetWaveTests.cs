@@ -106,6 +106,11 @@ namespace ThiefWatcher.Tests
             }
             dialog.Close();
             Assert.False(dialog.IsDisposed);
+
+            // An application exit or a shutdown is not held up by the dialog.
+            var exit = new FormClosingEventArgs(CloseReason.ApplicationExitCall, false);
+            typeof(Form).GetMethod("OnFormClosing", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { exit });
+            Assert.False(exit.Cancel);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -91,6 +92,20 @@ namespace ThiefWatcher.Tests
                     Console.SetOut(console);
                 }
             }
+        }
+
+        [Fact]
+        public void ATriggerWhosePortCannotBeOpenedWaitsBetweenTries()
+        {
+            var trigger = new ArduinoTrigger { ConnectionString = "port=" + Path.Combine(Path.GetTempPath(), "tw-test-missing") };
+            trigger.Initialize();
+            trigger.OnTriggerFired += (sender, e) => { };
+            TimeSpan before = Process.GetCurrentProcess().TotalProcessorTime;
+            trigger.Start();
+            Thread.Sleep(3000);
+            TimeSpan used = Process.GetCurrentProcess().TotalProcessorTime - before;
+            trigger.Stop();
+            Assert.True(used < TimeSpan.FromSeconds(1.5), used.ToString());
         }
 
         [Fact]

@@ -25,6 +25,7 @@ namespace TWClientApp
         List<string> _photos = new List<string>();
 
         Image _frame = null;
+        Button _startStop = null;
 
         public CameraPage()
         {
@@ -204,7 +205,8 @@ namespace TWClientApp
                         continue;
                     //get it
                     System.IO.Stream data = await GetPhoto(p1);
-                    if (data != null)
+                    // A photo of a camera that is no longer selected is not added.
+                    if (data != null && p1.StartsWith(_camList[_selectedCamera].ID + "_PHOTO_"))
                     {
                         StackLayout slFile = new StackLayout
                         {
@@ -370,6 +372,7 @@ namespace TWClientApp
                 };
                 bstart.Clicked += Btn_StartStop;
                 sl.Children.Add(bstart);
+                _startStop = bstart;
 
                 Button bphoto = new Button
                 {
@@ -407,7 +410,10 @@ namespace TWClientApp
                     await TimerCallback();
             }
             else
+            {
                 InitializePhotos();//another camera
+                _startStop.Text = _camList[_selectedCamera].Active ? "Stop" : "Start";
+            }
         }
 
         async void Btn_StartStop(object sender, EventArgs e)
@@ -495,6 +501,9 @@ namespace TWClientApp
                 {
                     //get image again (if we dont store in memory)
                     Stream data = await GetPhoto(file);
+                    // A photo removed from storage meanwhile is not saved.
+                    if (data == null)
+                        return;
                     MemoryStream data1 = data as MemoryStream;
                     byte[] buff = data1.ToArray();
                     //Save image in camera gallery/folder/videos
