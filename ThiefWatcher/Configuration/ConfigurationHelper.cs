@@ -47,7 +47,7 @@ namespace ThiefWatcher.Configuration
     public class CameraCollection : ConfigurationElementCollection
     {
         /// <summary>
-        /// Agrega un elemento CameraData a la coleccifn
+        /// Agrega un elemento CameraData a la colección
         /// </summary>
         /// <param name="data"> El elemento CameraData que se desea añadir </param>
         public void Add(CameraData data)
@@ -94,7 +94,7 @@ namespace ThiefWatcher.Configuration
         /// <summary>
         /// Indica si la colección es de solo lectura.
         /// </summary>
-        /// <returns> true si la coleccifn es de solo lectura de lo contrario false. </returns>
+        /// <returns> true si la colección es de solo lectura de lo contrario false. </returns>
         public override bool IsReadOnly()
         {
             return false;
@@ -123,10 +123,10 @@ namespace ThiefWatcher.Configuration
         }
 
         /// <summary>
-        /// Obtiene el tipo de configuracifn CameraData en un indice concreto
+        /// Obtiene el tipo de configuración CameraData en un indice concreto
         /// </summary>
         /// <param name="idx"> El indice </param>
-        /// <returns> Instancia de configuracifn CameraData en el indice indicado </returns>
+        /// <returns> Instancia de configuración CameraData en el indice indicado </returns>
         public CameraData this[int idx]
         {
             get
@@ -152,7 +152,7 @@ namespace ThiefWatcher.Configuration
     public class CamerasSection : ConfigurationSection
     {
         /// <summary>
-        /// Obtiene una coleccifn de elementos CameraData
+        /// Obtiene una colección de elementos CameraData
         /// </summary>
         [ConfigurationProperty("cameras")]
         public CameraCollection Cameras
