@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Xml.Serialization;
 using Microsoft.Lync.Model;
 using Microsoft.Lync.Model.Conversation;
 using Microsoft.Lync.Model.Extensibility;
@@ -50,7 +49,7 @@ namespace LyncProtocol
             // The chat is filled in by conversationManager_ConversationAdded once the client
             // raises ConversationAdded; this method returns before any participant is added or any
             // message is sent.
-            Conversation conversation = manager.AddConversation();
+            manager.AddConversation();
         }
 
         public override string ToString()
@@ -90,9 +89,9 @@ namespace LyncProtocol
                         Conversation_ParticipantAdded);
             
             // Every non-empty semicolon-separated piece is treated as a contact URI.
-            foreach (String _address in ConnectionString.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (String address in ConnectionString.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                e.Conversation.AddParticipant(_lyncClient.ContactManager.GetContactByUri(_address));
+                e.Conversation.AddParticipant(_lyncClient.ContactManager.GetContactByUri(address));
             }
         }
 
@@ -112,13 +111,13 @@ namespace LyncProtocol
                         new EventHandler<IsTypingChangedEventArgs>(ConversationTest_IsTypingChanged);
                 }
 
-                //Send the messge
+                //Send the message
                 Conversation activeConversation = (Conversation)sender;
                 InstantMessageModality imModality =
                     (InstantMessageModality)activeConversation.Modalities[ModalityTypes.InstantMessage];
 
-                IDictionary<InstantMessageContentType, String> _ltMessage = new Dictionary<InstantMessageContentType, String>();
-                _ltMessage.Add(InstantMessageContentType.PlainText, MessageText);
+                IDictionary<InstantMessageContentType, String> message = new Dictionary<InstantMessageContentType, String>();
+                message.Add(InstantMessageContentType.PlainText, MessageText);
 
                 // The text goes out once, when the last recipient has joined (the local user is a
                 // participant too), so each recipient gets it once.
@@ -126,8 +125,8 @@ namespace LyncProtocol
                         ConnectionString.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Length + 1
                     && imModality.CanInvoke(ModalityAction.SendInstantMessage))
                 {
-                    IAsyncResult sendMessageAsyncResult = imModality.BeginSendMessage(
-                        _ltMessage,
+                    imModality.BeginSendMessage(
+                        message,
                             new AsyncCallback(SendMessageCallback),
                             imModality);
                 }
