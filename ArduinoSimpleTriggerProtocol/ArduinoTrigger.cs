@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 
 using WatcherCommons.Interfaces;
 using System.Threading;
@@ -126,7 +125,6 @@ namespace ArduinoSimpleTriggerProtocol
             }
             catch(Exception exc)
             {
-                String strError = exc.Message;
                 // A port that cannot be opened fails at once; waiting the read timeout before the
                 // next try keeps the loop from spinning.
                 if (!(exc is TimeoutException))

@@ -71,7 +71,7 @@ namespace TWClientApp
                 // until a camera has been picked.
                 if (_frame != null && _camList[_selectedCamera].Active)
                 {
-                    System.IO.Stream data = await GetFrame();
+                    Stream data = await GetFrame();
                     if(data != null)
                     {
                         _frame.Source = ImageSource.FromStream(() => data);
@@ -204,7 +204,7 @@ namespace TWClientApp
                     if (_photos.Contains(p1))
                         continue;
                     //get it
-                    System.IO.Stream data = await GetPhoto(p1);
+                    Stream data = await GetPhoto(p1);
                     // A photo of a camera that is no longer selected is not added.
                     if (data != null && p1.StartsWith(_camList[_selectedCamera].ID + "_PHOTO_"))
                     {
@@ -233,7 +233,7 @@ namespace TWClientApp
                         {
                             Text = DateTime.ParseExact(
                             p1.Substring(p1.IndexOf("_PHOTO_") + 7, 14), "yyyyMMddHHmmss",
-                            new System.Globalization.DateTimeFormatInfo()).ToString(
+                            new DateTimeFormatInfo()).ToString(
                             "dd/MM/yyyy HH:mm"),
                             HorizontalOptions = LayoutOptions.FillAndExpand,
                             FontSize = 20,
@@ -458,7 +458,7 @@ namespace TWClientApp
             req.Add(ci);
             await _storage.SendRequest(req);
 
-            List<CameraInfo> resp = await GetResponse();
+            await GetResponse();
         }
         async void Btn_EndAlarm(object sender, EventArgs e)
         {
@@ -469,7 +469,7 @@ namespace TWClientApp
 
             await _storage.SendCommand(cc);
 
-            List<CameraInfo> resp = await GetResponse();
+            await GetResponse();
 
             Button btnc = new Button
             {
@@ -504,8 +504,7 @@ namespace TWClientApp
                     // A photo removed from storage meanwhile is not saved.
                     if (data == null)
                         return;
-                    MemoryStream data1 = data as MemoryStream;
-                    byte[] buff = data1.ToArray();
+                    byte[] buff = ((MemoryStream)data).ToArray();
                     //Save image in camera gallery/folder/videos
                     await DependencyService.Get<IImageManager>().SaveImage(file, buff);
 

@@ -1,7 +1,3 @@
-using System.Collections.Concurrent;
-using System.Configuration;
-using WatcherCommons;
-
 namespace ThiefWatcher
 {
 	/// <summary>

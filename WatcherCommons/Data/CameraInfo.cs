@@ -1,6 +1,4 @@
-using System.Security;
 using System.Runtime.Serialization;
-using System.Xml.Serialization;
 using System.IO;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -10,7 +8,7 @@ namespace WatcherCommons.Data
     [DataContract]
     public class CameraInfo
     {
-        public CameraInfo() { ; }
+        public CameraInfo() { }
 
         [DataMember]
         public string ID { get; set; }

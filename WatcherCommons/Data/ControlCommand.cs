@@ -1,6 +1,4 @@
-using System.Security;
 using System.Runtime.Serialization;
-using System.Xml.Serialization;
 using System.IO;
 using Newtonsoft.Json;
 
@@ -15,7 +13,7 @@ namespace WatcherCommons.Data
         public const int cmdGetCameraList = 1;
         public const int cmdStopAlarm = 2;
 
-        public ControlCommand() { ; }
+        public ControlCommand() { }
 
         [DataMember]
         public int Command { get; set; }
